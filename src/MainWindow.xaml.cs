@@ -75,6 +75,8 @@ namespace PersonaQSpreadSim
             var fileName = $"data\\{(int)inArcana}.csv";
             var st = new System.IO.StreamReader(fileName);
             var reader = new CsvReader(st);
+            reader.Read();
+            reader.ReadHeader();
             List<Persona> personaList = new List<Persona>();
 
             while (reader.Read())

@@ -1,0 +1,70 @@
+using CsvHelper;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+namespace PersonaQSpreadSim.Tests
+{
+    public class SpreadTests
+    {
+        // MainWindow.ReadCSV needs WPF to load, so its reading of the shipped data is repeated here.
+        private static readonly List<Persona> List = Enumerable.Range(0, 21).SelectMany(i =>
+        {
+            var reader = new CsvReader(new StreamReader(Path.Combine(AppContext.BaseDirectory, "data", $"{i}.csv")));
+            reader.Read();
+            reader.ReadHeader();
+            var rows = new List<Persona>();
+            while (reader.Read())
+            {
+                rows.Add(new Persona() { Arcana = (Arcana)i, Lv = reader.GetField<int>("Lv"), Name = reader.GetField<string>("名前"), HP = reader.GetField<int>("HP"), SP = reader.GetField<int>("SP"), Skill = reader.GetField<string>("スキル(習得Lv)"), Type = reader.GetField<string>("継承タイプ"), Comment = reader.GetField<string>("備考") });
+            }
+            return rows;
+        }).ToList();
+
+        private readonly Spread spread = new Spread(List);
+
+        private static Persona P(string name) => List.Single(p => p.Name == name);
+
+        [Fact]
+        public void StartLoadsEveryFileAndEveryRecipeName()
+        {
+            Assert.Equal(21, List.Select(p => p.Arcana).Distinct().Count());
+            foreach (var field in new[] { "excptionlistNormal", "excptionlistTriangle" })
+            {
+                var sets = (string[][])typeof(Spread).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(spread);
+                foreach (var name in sets.SelectMany(s => s))
+                {
+                    Assert.Single(List, p => p.Name == name);
+                }
+            }
+        }
+
+        [Fact]
+        public void NormalSpreadFollowsTableLevelRuleAndRecipes()
+        {
+            // 愚者 × 女教皇 = 悪魔; target Lv (1 + 27) / 2 + 1 = 15: パズス 32 at or above, not リリム 8 below.
+            Assert.Equal("パズス", spread.NormalSpread(P("オルフェウス"), P("サラスヴァティ")).Name);
+            // 悪魔 × 悪魔: target Lv 63; strictly below it and not an input: パズス, not ベルゼブブ 84.
+            Assert.Equal("パズス", spread.NormalSpread(P("ベリアル"), P("アスタロト")).Name);
+            Assert.Equal("アリス", spread.NormalSpread(P("ネビロス"), P("ベリアル")).Name);
+            Assert.Equal("アリス", spread.NormalSpread(P("ベリアル"), P("ネビロス")).Name);
+            Assert.Null(spread.NormalSpread(P("リリム"), P("リリム")));
+        }
+
+        [Fact]
+        public void SearchNormalListsPairsThatGiveTheTarget()
+        {
+            var target = P("パズス");
+            var result = spread.SearchNormal(target);
+            Assert.NotEmpty(result);
+            Assert.All(result, pair => Assert.Same(target, spread.NormalSpread(pair.A, pair.B)));
+
+            var recipe = Assert.Single(spread.SearchNormal(P("アリス")));
+            Assert.Equal(new[] { "ネビロス", "ベリアル" }, new[] { recipe.A.Name, recipe.B.Name });
+            Assert.Null(spread.SearchNormal(P("ノルン")));
+        }
+    }
+}
