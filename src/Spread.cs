@@ -266,13 +266,13 @@ namespace PersonaQSpreadSim
             SearchList.Sort((a, b) => b.Lv - a.Lv);
 
             //Normal合体を探す
-            var c = (Arcana)NormalMatrix[(int)inB.Arcana][(int)inC.Arcana];
+            var c = (Arcana)NormalMatrix[(int)SearchList[1].Arcana][(int)SearchList[2].Arcana];
             if (c == (Arcana)(-1))
             {
                 return null;
             }
             //Triangle合体を探す
-            var TargetArcana = (Arcana)TriangleMatrix[(int)inA.Arcana][(int)c];
+            var TargetArcana = (Arcana)TriangleMatrix[(int)SearchList[0].Arcana][(int)c];
             if (TargetArcana == (Arcana)(-1))
             {
                 return null;

@@ -66,5 +66,33 @@ namespace PersonaQSpreadSim.Tests
             Assert.Equal(new[] { "ネビロス", "ベリアル" }, new[] { recipe.A.Name, recipe.B.Name });
             Assert.Null(spread.SearchNormal(P("ノルン")));
         }
+
+        [Fact]
+        public void TriangleSpreadGivesTheSameResultInEveryOrder()
+        {
+            var recipe = new[] { P("ジャックフロスト"), P("ジャックランタン"), P("キングフロスト") };
+            // スルト 68 (魔術師) is the row; オベロン (皇帝) × ピクシー (恋愛) = 運命 the column: 刑死者.
+            var trio = new[] { P("オベロン"), P("スルト"), P("ピクシー") };
+            foreach (var order in new[] { new[] { 0, 1, 2 }, new[] { 0, 2, 1 }, new[] { 1, 0, 2 }, new[] { 1, 2, 0 }, new[] { 2, 0, 1 }, new[] { 2, 1, 0 } })
+            {
+                Assert.Equal("ジャアクフロスト", spread.TriangleSpread(recipe[order[0]], recipe[order[1]], recipe[order[2]]).Name);
+                // Target Lv (15 + 68 + 2) / 3 + 5 = 33: アティス 67 is the only 刑死者 at or above it.
+                Assert.Equal("アティス", spread.TriangleSpread(trio[order[0]], trio[order[1]], trio[order[2]]).Name);
+            }
+            Assert.Null(spread.TriangleSpread(P("スルト"), P("ピクシー"), P("スルト")));
+        }
+
+        [Fact]
+        public void SearchTriangleListsTriosThatGiveTheTarget()
+        {
+            var target = P("アティス");
+            var result = spread.SearchTriangle(target);
+            Assert.NotEmpty(result);
+            Assert.All(result, trio => Assert.Same(target, spread.TriangleSpread(trio.A, trio.B, trio.C)));
+
+            var recipe = Assert.Single(spread.SearchTriangle(P("ミカエル")));
+            Assert.Equal(new[] { "ウリエル", "ラファエル", "ガブリエル" }, new[] { recipe.A.Name, recipe.B.Name, recipe.C.Name });
+            Assert.Null(spread.SearchTriangle(P("アリス")));
+        }
     }
 }
