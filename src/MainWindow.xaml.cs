@@ -261,7 +261,7 @@ namespace PersonaQSpreadSim
 
             // Lists every pair that yields the chosen result.
             result = gSpread.SearchNormal(comboBox_Result_Name.SelectedItem as Persona);
-            if (checkbox_Filter.IsChecked == true && comboBox_A_Name.SelectedItem != null)  // 入力「A」を含む組み合わせに絞り込むチェック状態＆入力「A」が正しく入っている
+            if (result != null && checkbox_Filter.IsChecked == true && comboBox_A_Name.SelectedItem != null)  // 入力「A」を含む組み合わせに絞り込むチェック状態＆入力「A」が正しく入っている
             {
                 // Matching is by Name, in either slot of the pair.
                 result = result.Where(p => ( p.A.Name == ( comboBox_A_Name.SelectedItem as Persona ).Name ) || ( p.B.Name == ( comboBox_A_Name.SelectedItem as Persona ).Name )).ToList();
@@ -275,7 +275,7 @@ namespace PersonaQSpreadSim
 
             // Lists every trio that yields the chosen result.
             result = gSpread.SearchTriangle(comboBox_TResult_Name.SelectedItem as Persona);
-            if (checkbox_TFilter.IsChecked == true && comboBox_TA_Name.SelectedItem != null)  // 入力「A」を含む組み合わせに絞り込むチェック状態＆入力「A」が正しく入っている
+            if (result != null && checkbox_TFilter.IsChecked == true && comboBox_TA_Name.SelectedItem != null)  // 入力「A」を含む組み合わせに絞り込むチェック状態＆入力「A」が正しく入っている
             {
                 // Only the first slot of each trio is compared, by Name.
                 result = result.Where(p => (p.A.Name == (comboBox_TA_Name.SelectedItem as Persona).Name)).ToList();
