@@ -83,7 +83,7 @@ namespace PersonaQSpreadSim
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (int)A * 21 + (int)B;
         }
     }
 
@@ -121,7 +121,7 @@ namespace PersonaQSpreadSim
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((int)A * 21 + (int)B) * 21 + (int)C;
         }
     }
 }

@@ -61,6 +61,8 @@ namespace PersonaQSpreadSim.Tests
             var result = spread.SearchNormal(target);
             Assert.NotEmpty(result);
             Assert.All(result, pair => Assert.Same(target, spread.NormalSpread(pair.A, pair.B)));
+            // An equal arcana key finds the stored one in a hashed set.
+            Assert.All(spread.SearchArcanaNormal(target), k => Assert.Contains(new PairArcana(k.A, k.B), new HashSet<PairArcana> { k }));
 
             var recipe = Assert.Single(spread.SearchNormal(P("アリス")));
             Assert.Equal(new[] { "ネビロス", "ベリアル" }, new[] { recipe.A.Name, recipe.B.Name });
@@ -89,6 +91,7 @@ namespace PersonaQSpreadSim.Tests
             var result = spread.SearchTriangle(target);
             Assert.NotEmpty(result);
             Assert.All(result, trio => Assert.Same(target, spread.TriangleSpread(trio.A, trio.B, trio.C)));
+            Assert.All(spread.SearchArcanaTriangle(target), k => Assert.Contains(new TrioArcana(k.A, k.B, k.C), new HashSet<TrioArcana> { k }));
 
             var recipe = Assert.Single(spread.SearchTriangle(P("ミカエル")));
             Assert.Equal(new[] { "ウリエル", "ラファエル", "ガブリエル" }, new[] { recipe.A.Name, recipe.B.Name, recipe.C.Name });
