@@ -73,26 +73,28 @@ namespace PersonaQSpreadSim
             // The path is relative to the working directory, e.g. data\0.csv. StreamReader throws
             // if the file is missing.
             var fileName = $"data\\{(int)inArcana}.csv";
-            var st = new System.IO.StreamReader(fileName);
-            var reader = new CsvReader(st);
-            reader.Read();
-            reader.ReadHeader();
-            List<Persona> personaList = new List<Persona>();
-
-            while (reader.Read())
+            using (var st = new System.IO.StreamReader(fileName))
+            using (var reader = new CsvReader(st))
             {
-                // Header names must match the CSV exactly. A non-numeric Lv, HP or SP cell makes
-                // GetField<int> throw.
-                int lv = reader.GetField<int>("Lv");
-                string name = reader.GetField<string>("名前");
-                int hp = reader.GetField<int>("HP");
-                int sp = reader.GetField<int>("SP");
-                string skill = reader.GetField<string>("スキル(習得Lv)");
-                string type = reader.GetField<string>("継承タイプ");
-                string comment = reader.GetField<string>("備考");
-                personaList.Add(new Persona() { Arcana = inArcana, Lv = lv, Name = name, HP = hp, SP = sp, Skill = skill, Type = type, Comment = comment });
+                reader.Read();
+                reader.ReadHeader();
+                List<Persona> personaList = new List<Persona>();
+
+                while (reader.Read())
+                {
+                    // Header names must match the CSV exactly. A non-numeric Lv, HP or SP cell makes
+                    // GetField<int> throw.
+                    int lv = reader.GetField<int>("Lv");
+                    string name = reader.GetField<string>("名前");
+                    int hp = reader.GetField<int>("HP");
+                    int sp = reader.GetField<int>("SP");
+                    string skill = reader.GetField<string>("スキル(習得Lv)");
+                    string type = reader.GetField<string>("継承タイプ");
+                    string comment = reader.GetField<string>("備考");
+                    personaList.Add(new Persona() { Arcana = inArcana, Lv = lv, Name = name, HP = hp, SP = sp, Skill = skill, Type = type, Comment = comment });
+                }
+                return personaList;
             }
-            return personaList;
         }
 
         private void SetNameComboBoxItems(ComboBox sender, ComboBox TargetComboBox)
