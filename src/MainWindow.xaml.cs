@@ -62,8 +62,7 @@ namespace PersonaQSpreadSim
             // must exist.
             for (int index = 0; index <= 20; index++)
             {
-                var tmp = ReadCSV((Arcana)index);
-                ret.AddRange(tmp);
+                ret.AddRange(ReadCSV((Arcana)index));
             }
             return ret;
         }
